@@ -15,9 +15,9 @@ public class Bubble : MonoBehaviour {
 	{
 		get
 		{
-			// Depends on enum order: every value from Blood0 up to, but not including, On is a
+			// Depends on enum order: every value from Blood1 up to, but not including, On is a
 			// blood bubble.
-			return ballType >= BallType.Blood0 && ballType < BallType.On;
+			return ballType >= BallType.Blood1 && ballType < BallType.On;
 		}
 	}
 

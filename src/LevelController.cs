@@ -626,9 +626,9 @@ public class LevelController : MonoBehaviour
                 {
                     notAttachedBubblesToRemove.Add(bubble.Key);
                 }
-                // In MakeDrop mode a blood bubble with no ordinary-colour neighbour drops even
+                // In FreeTheBlood mode a blood bubble with no ordinary-colour neighbour drops even
                 // when still attached.
-                if (bubble.Value.IsBloodBubble && levelInfo.Mode == BloodMode.MakeDrop)
+                if (bubble.Value.IsBloodBubble && levelInfo.Mode == LevelMode.FreeTheBlood)
                 {
                     if (!notAttachedBubblesToRemove.Contains(bubble.Key))
                     {

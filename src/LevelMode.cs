@@ -21,7 +21,7 @@ public enum SoundType
 
 public enum BallState
 {
-    Navigation,
+    Free,
     OnGrid,
     Fall
 }
@@ -46,9 +46,4 @@ public enum BallType
     Nuclear = 16,
     On = 17,
     Rock = 18
-}
-
-public enum CheatType
-{
-    UnlockAllLevels
 }
