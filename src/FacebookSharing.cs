@@ -114,7 +114,8 @@ public class FacebookSharing : MonoBehaviour
                 linkCaption: "Blood Drop Pop",
                 linkDescription: "I just scored " + MainController.Instance.currentScore + " points on the " + MainController.Instance.currentLevel+" level. Can you score more than that?",
                 picture: new Uri(imageLink),
-                mediaSource: ""
+                mediaSource: "",
+                callback: ShareCallback
             );
     }
 

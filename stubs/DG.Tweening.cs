@@ -47,8 +47,9 @@ namespace DG.Tweening
                 return false;
             }
             elapsed += Time.deltaTime;
-            apply(duration <= 0 ? 1f : Mathf.Clamp01(elapsed / duration));
-            return elapsed < duration;
+            bool done = elapsed >= duration - 1e-4f;
+            apply(done ? 1f : elapsed / duration);
+            return !done;
         }
 
         public Tweener SetEase(Ease ease)
