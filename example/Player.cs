@@ -66,7 +66,13 @@ public class Player
                     Click(() => button.GetComponent<LevelButton>().OpenLevel());
                 }
                 break;
-            case "play": Click(main.PlayCurrentLevel); break;
+            case "play":
+                // Play sits on the level popup.
+                if (s.levelInfoPopup.activeSelf)
+                {
+                    Click(main.PlayCurrentLevel);
+                }
+                break;
             case "close": Click(main.HidePopup); break;
             case "back": Click(main.BackButton); break;
             case "menu": Click(() => main.Show(s.menuScreen)); break;
