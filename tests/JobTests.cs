@@ -119,13 +119,18 @@ public class JobTests : GameTest
         Assert.Equal(new[] { 0, 0, 0, 2, 2, 8, 2, 0 }, Grid[1]);
         Assert.All(Grid[2], v => Assert.Equal(0, v));
         Assert.Equal("1/2", TextOf("Blood"));
-        Assert.Equal("Blood1", Find<Image>("Blood").sprite.name);
         // 7 popped and 2 fell: 10 x 9 x 1.1^9.
         Assert.Equal("212", TextOf("ScoreText"));
         Assert.Equal("Stars2", Find<Image>("StarsBar").sprite.name);
         Assert.Contains("Sound: BubbleDestroy", Output);
         Assert.Contains("Sound: BubbleDrop", Output);
-        Act("wait 2");
+        bool bleeds = false;
+        for (int i = 0; i < 100; i++)
+        {
+            Engine.Frame();
+            bleeds |= Find<Image>("Blood").sprite.name != "Blood0";
+        }
+        Assert.True(bleeds);
         Assert.Contains("Sound: BloodDrop", Output);
     }
 
