@@ -85,6 +85,7 @@ public class JobTests : GameTest
         Assert.Equal(44f, Find<Image>("Arrow").transform.localEulerAngles.z, 0);
         int turn = Enumerable.Range(1, 10).First(i => dots[i].localPosition.x > dots[i - 1].localPosition.x);
         Assert.InRange(dots[turn - 1].localPosition.x, -2.4f, -1.5f);
+        Assert.InRange(dots[turn].localPosition.x, -2.4f, 0f);
         Assert.InRange(s.ninja.eulerAngles.z, 1f, 89f);
 
         Bubble loaded = Loaded();
