@@ -60,8 +60,8 @@ public class Player
         {
             case "tap":
                 Transform button = s.levels.Find(arg);
-                // A disabled button takes no click.
-                if (button != null && button.GetComponent<Button>().enabled)
+                // The map is on the menu, and a disabled button takes no click.
+                if (s.menuScreen.activeSelf && button != null && button.GetComponent<Button>().enabled)
                 {
                     Click(() => button.GetComponent<LevelButton>().OpenLevel());
                 }
@@ -93,10 +93,17 @@ public class Player
             case "cheat": s.cheat.Tap(); break;
             case "buy": return Buy(arg);
             case "restore": Click(s.purchaser.RestorePurchases); break;
-            case "swap": s.level.ChangeBalls(); break;
-            case "cookie": main.UseCookie(); break;
-            case "irradiate": main.UseIrradiate(); break;
-            case "universal": main.UseUniversal(); break;
+            case "swap":
+            case "cookie":
+            case "irradiate":
+            case "universal":
+                // These buttons sit on the game screen.
+                if (s.gameScreen.activeSelf)
+                {
+                    var buttons = new Dictionary<string, Action> { { "swap", s.level.ChangeBalls }, { "cookie", main.UseCookie }, { "irradiate", main.UseIrradiate }, { "universal", main.UseUniversal } };
+                    buttons[w[0]]();
+                }
+                break;
             case "shoot":
                 Shoot(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture));
                 return true;
