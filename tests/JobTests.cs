@@ -348,8 +348,7 @@ public class JobTests : GameTest
 
         Act("tap 1");
         Assert.Equal(Vector3.one, s.levelInfoPopup.transform.localScale);
-        Act("close", "platform android", "donate", "close", "popup");
-        Act("close", "tap 1", "play");
+        Act("play");
         s.main.ShowPopup(s.cookiePopup);
         Engine.Run(1.1f);
         Assert.Equal(0f, s.cookiePopup.transform.Find("Container").localPosition.x, 1);

@@ -488,7 +488,7 @@ namespace UnityEngine
             Time.deltaTime = Time.fixedDeltaTime * Time.timeScale;
             Time.exactTime += Time.deltaTime;
             Time.exactUnscaledTime += Time.fixedDeltaTime;
-            List<MonoBehaviour> live = LiveBehaviours();
+            MonoBehaviour[] live = Object.FindObjectsOfType<MonoBehaviour>();
             foreach (MonoBehaviour b in live)
             {
                 if (!b.started && IsLive(b))
@@ -505,7 +505,7 @@ namespace UnityEngine
                 }
             }
             Physics2D.Step(Time.deltaTime);
-            foreach (MonoBehaviour b in LiveBehaviours())
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>())
             {
                 if (IsLive(b))
                 {
@@ -536,19 +536,6 @@ namespace UnityEngine
         private static bool IsLive(MonoBehaviour b)
         {
             return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
-        }
-
-        private static List<MonoBehaviour> LiveBehaviours()
-        {
-            var result = new List<MonoBehaviour>();
-            foreach (GameObject go in objects.ToArray())
-            {
-                if (go.activeInHierarchy)
-                {
-                    result.AddRange(go.GetComponents<MonoBehaviour>());
-                }
-            }
-            return result;
         }
 
         /// <summary>Calls a message method by name whatever its access, as the engine does.</summary>
