@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -828,19 +829,59 @@ namespace UnityEngine
         public static int height { get; set; } = 1920;
     }
 
-    /// <summary>Kept in memory for the run.</summary>
+    /// <summary>
+    /// Kept in a plain text file beside the program (PlayerPrefs.txt: a line for each key, with its
+    /// type i, f or s, the key and the value), read at first use and written at each change, so that
+    /// a later start finds what an earlier one saved. DeleteAll empties it.
+    /// </summary>
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private static readonly string file = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.txt");
+        private static Dictionary<string, object> values;
 
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteAll() { values.Clear(); }
-        public static int GetInt(string key, int defaultValue = 0) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-        public static void SetInt(string key, int value) { values[key] = value; }
-        public static float GetFloat(string key, float defaultValue = 0f) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-        public static void SetFloat(string key, float value) { values[key] = value; }
-        public static string GetString(string key, string defaultValue = "") { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-        public static void SetString(string key, string value) { values[key] = value; }
+        private static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values == null)
+                {
+                    values = new Dictionary<string, object>();
+                    foreach (string line in File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+                    {
+                        string[] p = line.Split('\t');
+                        values[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(p[2], CultureInfo.InvariantCulture)
+                            : p[0] == "f" ? float.Parse(p[2], CultureInfo.InvariantCulture) : (object)Uri.UnescapeDataString(p[2]);
+                    }
+                }
+                return values;
+            }
+        }
+
+        private static void Set(string key, object value)
+        {
+            Values[key] = value;
+            Save();
+        }
+
+        private static void Save()
+        {
+            var lines = new List<string>();
+            foreach (KeyValuePair<string, object> pair in Values)
+            {
+                string value = pair.Value is string ? Uri.EscapeDataString((string)pair.Value) : ((IFormattable)pair.Value).ToString(null, CultureInfo.InvariantCulture);
+                lines.Add((pair.Value is int ? "i" : pair.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(pair.Key) + "\t" + value);
+            }
+            File.WriteAllLines(file, lines);
+        }
+
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void DeleteAll() { Values.Clear(); Save(); }
+        public static int GetInt(string key, int defaultValue = 0) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
+        public static void SetInt(string key, int value) { Set(key, value); }
+        public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
+        public static void SetFloat(string key, float value) { Set(key, value); }
+        public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
+        public static void SetString(string key, string value) { Set(key, value); }
     }
 
     public class TextAsset : Object
