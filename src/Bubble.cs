@@ -15,9 +15,8 @@ public class Bubble : MonoBehaviour {
 	{
 		get
 		{
-			// Depends on enum order: every value from Blood1 up to, but not including, On is a
-			// blood bubble.
-			return ballType >= BallType.Blood1 && ballType < BallType.On;
+			// Depends on enum order: Blood1 … Blood8 are the blood bubbles; Nuclear is none.
+			return ballType >= BallType.Blood1 && ballType <= BallType.Blood8;
 		}
 	}
 

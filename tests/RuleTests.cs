@@ -69,6 +69,13 @@ public class RuleTests : GameTest
         PlayGrid(LevelMode.ClearTheTop, 2, "2 2 9 1 1 0 0 0", "0 0 8 0 0 0 0 0");
         Land(BallType.Ap, 0, 5);
         Assert.Equal(8, Grid[1][2]);
+
+        // A nuclear bubble is no blood: cut off, it falls and the target count stays.
+        PlayGrid(LevelMode.ClearTheTop, 2, "2 2 0 0 0 0 0 0", "3 8 0 0 0 0 0 0", "16 0 0 0 0 0 0 0");
+        Bubble nuclear = Array.Find(s.ballsContainer.GetComponentsInChildren<Bubble>(), b => b.ballType == BallType.Nuclear);
+        Land(BallType.An, 0, 2);
+        Assert.Equal(BallState.Fall, nuclear.ballState);
+        Assert.Equal(1, (int)Scene.Get(s.level, "currentModeCount"));
     }
 
     [Fact]
