@@ -43,7 +43,7 @@ public class Advertising : MonoBehaviour
 
     public void Load()
     {
-        string interstitialID = admobAndroid;
+        string interstitialID = Application.platform == RuntimePlatform.IPhonePlayer ? admobIPhone : admobAndroid;
 
         // The previous ad is destroyed before a new one takes its place, so only one ad object
         // holds the event handlers.
@@ -128,8 +128,9 @@ public class Advertising : MonoBehaviour
         // If no ad is ready, a reload starts and the show is marked pending for HandleOnAdLoaded.
         if (interstitial == null || !interstitial.IsLoaded())
         {
-            Load();
             needToShow = true;
+            Load();
+            return;
         }
         interstitial.Show();
     }

@@ -410,7 +410,7 @@ public class LevelController : MonoBehaviour
     /// </summary>
     private IEnumerator CheckWin(float duration)
     {
-        if (currentModeCount == modeLimit || bubbles.Count == 0)
+        if (currentModeCount >= modeLimit || bubbles.Count == 0)
         {
             win = true;
             canPlay = false;
@@ -979,7 +979,7 @@ public class LevelController : MonoBehaviour
 
     /// <summary>
     /// Picks the cell where a landed ball sits. The rounded cell is used when it is empty and
-    /// attached; otherwise every cell of the first 70 lines is searched for the closest empty
+    /// attached; otherwise every cell of the grid's lines is searched for the closest empty
     /// attached one.
     /// </summary>
     private GridCell NearestCell(GameObject ball, GameObject origin)
@@ -1013,7 +1013,7 @@ public class LevelController : MonoBehaviour
         // Cleared so no cell is wrongly refused during the search.
         notAttachedBubblesToRemove.Clear();
         // If nothing suitable is found, the rounded cell from above is returned.
-        for (int i = 0; i < 70; i++)
+        for (int i = 0; i < levelInfo.BallsGrid.Count; i++)
         {
             for (int j = 0; j < colCount; j++)
             {

@@ -196,6 +196,14 @@ public class JobTests : GameTest
         Act("menu");
         Assert.Equal("Done", LevelSprite(1));
         Assert.Equal("Current", LevelSprite(2));
+
+        // Two blood bubbles freed by one pop pass a target of one, and the level is still won.
+        PlayGrid(LevelMode.ClearTheTop, 1, "1 1 1 1 2 2 2 2", "8 8 0 0 0 0 0 0");
+        s.main.currentLevel = 2;
+        Loaded().ballType = BallType.Ap;
+        Act("shoot -0.5 3");
+        Assert.Equal(2, (int)Scene.Get(s.level, "currentModeCount"));
+        Assert.True(s.winScreen.activeSelf);
     }
 
     [Fact]
@@ -217,10 +225,17 @@ public class JobTests : GameTest
     public void Job11_EveryThirdFinishedGameShowsAnAd()
     {
         PlayerPrefs.SetInt("GameCount", 1);
+        Act("platform iphone");
         Act("tap 1", "play", "shoot -1.9 3");
         Assert.DoesNotContain("Interstitial ad shown", Output);
         Act("menu", "tap 1", "play", "swap", "shoot -1.9 3");
         Assert.Single(Output.Split('\n'), l => l.StartsWith("Interstitial ad shown: ca-app-pub-interstitial-android"));
+        // The ad loaded at start came before the platform was set; the one loaded after it closed is the iPhone's.
+        for (int i = 0; i < 3; i++)
+        {
+            s.main.Lose();
+        }
+        Assert.Contains("Interstitial ad shown: ca-app-pub-interstitial-ios", Output);
     }
 
     [Fact]

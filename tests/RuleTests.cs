@@ -86,6 +86,12 @@ public class RuleTests : GameTest
         Assert.Equal(3, Grid[0][6]);
         Land(BallType.ABp, 0, 0);
         Assert.Equal(Row(3, 0, 0, 0, 0, 0, 0, 0), Grid[1]);
+
+        // A level of fewer lines than 70 is searched only as far as it goes.
+        PlayGrid(LevelMode.ClearTheTop, 1, "1 1 2 2 2 2 0 0");
+        Grid.RemoveRange(2, Grid.Count - 2);
+        Land(BallType.ABp, 0, 0);
+        Assert.Equal(Row(3, 0, 0, 0, 0, 0, 0, 0), Grid[1]);
     }
 
     [Fact]
