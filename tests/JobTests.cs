@@ -225,8 +225,7 @@ public class JobTests : GameTest
     public void Job11_EveryThirdFinishedGameShowsAnAd()
     {
         PlayerPrefs.SetInt("GameCount", 1);
-        Act("platform iphone");
-        Act("tap 1", "play", "shoot -1.9 3");
+        Act("platform iphone", "tap 1", "play", "shoot -1.9 3");
         Assert.DoesNotContain("Interstitial ad shown", Output);
         Act("menu", "tap 1", "play", "swap", "shoot -1.9 3");
         Assert.Single(Output.Split('\n'), l => l.StartsWith("Interstitial ad shown: ca-app-pub-interstitial-android"));
