@@ -96,7 +96,7 @@ public class LevelController : MonoBehaviour
     /// Every grid bubble of this type is removed by UseIrradiate.
     /// </summary>
     [SerializeField]
-    private BallType TAGvHD;
+    private BallType irradiateBubble;
 
     public Vector2 touchPosition;
 
@@ -1392,7 +1392,7 @@ public class LevelController : MonoBehaviour
         // would throw.
         foreach (KeyValuePair<GridCell, Bubble> bubble in bubbles)
         {
-            if (bubble.Value.ballType == TAGvHD)
+            if (bubble.Value.ballType == irradiateBubble)
             {
                 levelInfo.BallsGrid[bubble.Key.line][bubble.Key.col] = 0;
                 bubble.Value.Destroy();
