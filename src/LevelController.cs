@@ -208,14 +208,14 @@ public class LevelController : MonoBehaviour
                 {
                     steering = true;
                     UIPointer.gameObject.SetActive(true);
-                    GOpointer.gameObject.SetActive(true);
+                    GOpointer.SetActive(true);
                 }
             }
         }
         if (!IsGame)
         {
             UIPointer.gameObject.SetActive(false);
-            GOpointer.gameObject.SetActive(false);
+            GOpointer.SetActive(false);
             steering = false;
         }
         if (Input.GetMouseButton(0) && steering)
@@ -227,13 +227,13 @@ public class LevelController : MonoBehaviour
             {
                 steering = false;
                 UIPointer.gameObject.SetActive(false);
-                GOpointer.gameObject.SetActive(false);
+                GOpointer.SetActive(false);
             }
         }
         if (Input.GetMouseButtonUp(0) && playerBall != null && steering && !win)
         {
             UIPointer.gameObject.SetActive(false);
-            GOpointer.gameObject.SetActive(false);
+            GOpointer.SetActive(false);
             steering = false;
             Vector3 worldPoint = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             // Releasing below the launch point cancels the shot; the ball stays loaded and no shot
@@ -284,7 +284,7 @@ public class LevelController : MonoBehaviour
             if (worldPoint.y < startPointPlayer.position.y)
             {
                 UIPointer.gameObject.SetActive(false);
-                GOpointer.gameObject.SetActive(false);
+                GOpointer.SetActive(false);
                 return;
             }
             Vector2 direction = (worldPoint - startPointPlayer.position);
@@ -436,7 +436,7 @@ public class LevelController : MonoBehaviour
                 // Range(1, 8) excludes 8, so only the ordinary colours 1..7 are made; playerBalls
                 // is indexed from 0 by type - 1.
                 BallType ballType = (BallType)UnityEngine.Random.Range(1, 8);
-                GameObject ball = Instantiate(ballPrefab, ballsContainer.transform) as GameObject;
+                GameObject ball = Instantiate(ballPrefab, ballsContainer.transform);
                 ball.GetComponent<Bubble>().ballType = ballType;
                 ball.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = playerBalls[(int)ballType - 1];
                 ball.transform.position = nextPointPlayer.position;
@@ -488,8 +488,6 @@ public class LevelController : MonoBehaviour
 	/// </summary>
 	public void LoadLevel(int levelId)
     {
-        levelInfo = new LevelInfo();
-        // The object made on the line above is at once replaced by the stored level info.
         levelInfo = Storage.Instance.GetLevelInfo(levelId);
         nearestBubbles.Clear();
         attachedBubbles.Clear();
@@ -505,11 +503,11 @@ public class LevelController : MonoBehaviour
         }
         if (playerBall != null)
         {
-            Destroy(playerBall.gameObject);
+            Destroy(playerBall);
         }
         if (nextPlayerBall != null)
         {
-            Destroy(nextPlayerBall.gameObject);
+            Destroy(nextPlayerBall);
         }
         playerBall = null;
         nextPlayerBall = null;
@@ -542,7 +540,7 @@ public class LevelController : MonoBehaviour
     /// </summary>
     private void CreateBubbleOnGrid(int line, int col, BallType type)
     {
-        GameObject ball = Instantiate(ballPrefab, ballsContainer.transform) as GameObject;
+        GameObject ball = Instantiate(ballPrefab, ballsContainer.transform);
         ball.transform.position = GridPosition(line, col);
         ball.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = balls[(int)type - 1];
         ball.GetComponent<CircleCollider2D>().isTrigger = true;
@@ -799,7 +797,6 @@ public class LevelController : MonoBehaviour
 
     private void RippleAnimation(GridCell cell)
     {
-        float d = 0;
         foreach (KeyValuePair<GridCell, Bubble> bubble in bubbles)
         {
             var distance = Vector3.Distance(GridPosition(cell), GridPosition(bubble.Key));
@@ -807,8 +804,6 @@ public class LevelController : MonoBehaviour
                 continue;
             Vector3 direction = (GridPosition(bubble.Key) - GridPosition(cell)).normalized;
             float rippleD = distance * rippleDuration;
-            if (d < rippleD)
-                d = rippleD;
             // Falls off in a straight line with distance counted in cells, e.g. a bubble 2 cells
             // away with rippleRadius 4 moves half of rippleMagnitude; at rippleRadius cells or
             // more it does not move. rippleRadius 0 divides by zero.
@@ -1025,7 +1020,7 @@ public class LevelController : MonoBehaviour
                 attachedBubbles.Clear();
                 attached = false;
                 FindAttachedBubble(t);
-                if (Vector2.Distance(position, (Vector2)GridPosition(t)) < minDistance && levelInfo.BallsGrid[t.line][t.col] == 0 && attached)
+                if (Vector2.Distance(position, GridPosition(t)) < minDistance && levelInfo.BallsGrid[t.line][t.col] == 0 && attached)
                 {
                     tmp = t;
                     minDistance = Vector2.Distance(position, GridPosition(t));
@@ -1265,17 +1260,15 @@ public class LevelController : MonoBehaviour
     private IEnumerator SlideGrid(int topLine)
     {
         yield return new WaitForSeconds(slideDuration);
-        {
-            int lineDifference = Mathf.Abs(topLine - currentTopLine);
-            ballsContainer.transform.DOLocalMoveY(
-                topLine * offsetStepY,
-                slideDuration * Mathf.Sqrt(lineDifference),
-                false
-                );
-            // Set only once the delay ends, so calls in the meantime still compare against the old
-            // top line.
-            currentTopLine = topLine;
-        }
+        int lineDifference = Mathf.Abs(topLine - currentTopLine);
+        ballsContainer.transform.DOLocalMoveY(
+            topLine * offsetStepY,
+            slideDuration * Mathf.Sqrt(lineDifference),
+            false
+            );
+        // Set only once the delay ends, so calls in the meantime still compare against the old
+        // top line.
+        currentTopLine = topLine;
     }
 
 	/// <summary>
@@ -1296,7 +1289,7 @@ public class LevelController : MonoBehaviour
                 nextPlayerBall.GetComponent<Bubble>().Destroy();
             }
             var ballType = RandomBall();
-            GameObject ball = Instantiate(ballPrefab, transform) as GameObject;
+            GameObject ball = Instantiate(ballPrefab, transform);
             ball.GetComponent<Bubble>().ballType = ballType;
             ball.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = playerBalls[(int)ballType - 1];
             ball.transform.position = startPointPlayer.position;
@@ -1307,7 +1300,7 @@ public class LevelController : MonoBehaviour
             playerBall = ball;
         }
         var tmp = RandomBall();
-        GameObject b = Instantiate(ballPrefab, transform) as GameObject;
+        GameObject b = Instantiate(ballPrefab, transform);
         b.GetComponent<Bubble>().ballType = tmp;
         b.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = playerBalls[(int)tmp - 1];
         b.transform.position = nextPointPlayer.position;
@@ -1387,7 +1380,6 @@ public class LevelController : MonoBehaviour
     public void UseIrradiate()
     {
         List<GridCell> c = new List<GridCell>();
-        c.Clear();
         // Removal from the dictionary waits until after the loop, since removing while enumerating
         // would throw.
         foreach (KeyValuePair<GridCell, Bubble> bubble in bubbles)
@@ -1413,7 +1405,7 @@ public class LevelController : MonoBehaviour
     {
         playerBall.GetComponent<Bubble>().Destroy();
         var ballType = universalBubble;
-        GameObject b = Instantiate(ballPrefab, transform) as GameObject;
+        GameObject b = Instantiate(ballPrefab, transform);
         b.GetComponent<Bubble>().ballType = ballType;
         b.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = balls[(int)ballType - 1];
         b.transform.position = startPointPlayer.position;

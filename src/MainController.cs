@@ -133,7 +133,6 @@ public static MainController Instance {
 /// </summary>
 void Awake() {
 	screenHistory = new Stack<GameObject>();
-	screenHistory.Clear();
 	currentScreen = menuScreen;
 
 	UpdateEnvironment(false);
@@ -177,12 +176,12 @@ private void UpdateEnvironment(bool isLevel = false) {
 	if (donor != null) {
 		Destroy(donor);
 	}
-	recepient = Instantiate(recepients[Mathf.Clamp(level / 10, 0, 4)], environment) as GameObject;
+	recepient = Instantiate(recepients[Mathf.Clamp(level / 10, 0, 4)], environment);
 	// Scale is reset after parenting because instantiating under the environment transform can
 	// carry a different scale.
 	recepient.GetComponent<RectTransform>().position = recepientPoint.position;
 	recepient.GetComponent<RectTransform>().localScale = Vector3.one;
-	donor = Instantiate(donors[Mathf.Clamp(level / 10, 0, 4)], environment) as GameObject;
+	donor = Instantiate(donors[Mathf.Clamp(level / 10, 0, 4)], environment);
 	donor.GetComponent<RectTransform>().position = donorPoint.position;
 	donor.GetComponent<RectTransform>().localScale = Vector3.one;
 }
@@ -408,7 +407,7 @@ public void ShowPopup(GameObject popup) {
 
 public void ShowScore(int value, Vector3 source) {
 	if (IsGame) {
-		GameObject popup = Instantiate(popupScore, popupContainer.GetComponent<RectTransform>()) as GameObject;
+		GameObject popup = Instantiate(popupScore, popupContainer.GetComponent<RectTransform>());
 		popup.GetComponent<RectTransform>().localScale = Vector3.one;
 		// Converts the world point to canvas units centred on the origin, e.g. at x 540 on a
 		// 1080-wide screen with 720 reference width, x becomes 360 - 360 = 0.

@@ -28,7 +28,7 @@ public class MapController : MonoBehaviour
     {
         yield return new WaitForSeconds(Random.Range(1, 7));
         int sign = (int)Mathf.Sign(Random.Range(-100f, 100f));
-        GameObject bird = Instantiate(birdPrefab, transform.FindChild("Container")) as GameObject;
+        GameObject bird = Instantiate(birdPrefab, transform.FindChild("Container"));
         bird.GetComponent<RectTransform>().localScale = new Vector3(sign * 2, 2, 1);
         bird.GetComponent<RectTransform>().localPosition = new Vector2(sign * 1100, Random.Range(0, 5000));
 

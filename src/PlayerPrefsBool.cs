@@ -18,13 +18,13 @@ public class PlayerPrefsBool
         {
             // Stored as an int: any nonzero value reads true, and the default applies only while
             // the key is unset.
-            return (PlayerPrefs.GetInt(_key, (_defaultValue ? 1 : 0)) == 0 ? false : true);
+            return PlayerPrefs.GetInt(_key, _defaultValue ? 1 : 0) != 0;
 
         }
 
         set
         {
-            PlayerPrefs.SetInt(_key, (value? 1 : 0 ));
+            PlayerPrefs.SetInt(_key, value ? 1 : 0);
         }
     }
 

@@ -290,7 +290,7 @@ public class Storage : MonoBehaviour
 
                 for (int x = 0; x < levelRow.Length; x++)
                 {
-                    int value = int.Parse(levelRow[x].ToString());
+                    int value = int.Parse(levelRow[x]);
 
                     rowList.Add(value);
                 }
