@@ -683,14 +683,14 @@ public class LevelController : MonoBehaviour
     /// </summary>
     private BallType UniversalBubble(GridCell cell)
     {
-        List<GridCell> a = new List<GridCell>();
+        List<GridCell> neighbours = new List<GridCell>();
         GridCell c = new GridCell(cell.line, cell.col - 1);
         if (cell.col > 0)
         {
             if (levelInfo.BallsGrid[cell.line][cell.col - 1] <= 7 &&
                 levelInfo.BallsGrid[cell.line][cell.col - 1] > 0)
             {
-                a.Add(c);
+                neighbours.Add(c);
             }
         }
         c = new GridCell(cell.line, cell.col + 1);
@@ -699,7 +699,7 @@ public class LevelController : MonoBehaviour
             if (levelInfo.BallsGrid[cell.line][cell.col + 1] <= 7 &&
                 levelInfo.BallsGrid[cell.line][cell.col + 1] > 0)
             {
-                a.Add(c);
+                neighbours.Add(c);
             }
         }
         c = new GridCell(cell.line - 1, cell.col);
@@ -708,7 +708,7 @@ public class LevelController : MonoBehaviour
             if (levelInfo.BallsGrid[cell.line - 1][cell.col] <= 7 &&
                 levelInfo.BallsGrid[cell.line - 1][cell.col] > 0)
             {
-                a.Add(c);
+                neighbours.Add(c);
             }
         }
         c = new GridCell(cell.line + 1, cell.col);
@@ -717,7 +717,7 @@ public class LevelController : MonoBehaviour
             if (levelInfo.BallsGrid[cell.line + 1][cell.col] <= 7 &&
                 levelInfo.BallsGrid[cell.line + 1][cell.col] > 0)
             {
-                a.Add(c);
+                neighbours.Add(c);
             }
         }
         // Hex diagonals: even lines use col - 1 above and below, odd lines use col + 1, matching
@@ -732,7 +732,7 @@ public class LevelController : MonoBehaviour
                 if (levelInfo.BallsGrid[cell.line - 1][cell.col + offset] <= 7 &&
                 levelInfo.BallsGrid[cell.line - 1][cell.col + offset] > 0)
                 {
-                    a.Add(tmp1);
+                    neighbours.Add(tmp1);
                 }
             }
             if (cell.line + 1 < levelInfo.BallsGrid.Count)
@@ -740,14 +740,14 @@ public class LevelController : MonoBehaviour
                 if (levelInfo.BallsGrid[cell.line + 1][cell.col + offset] <= 7 &&
                     levelInfo.BallsGrid[cell.line + 1][cell.col + offset] > 0)
                 {
-                    a.Add(tmp2);
+                    neighbours.Add(tmp2);
                 }
             }
         }
-        if (a.Count > 0)
+        if (neighbours.Count > 0)
         {
-            List<GridCell> x = new List<GridCell>();
-            foreach (GridCell cl in a)
+            List<GridCell> matchingNeighbours = new List<GridCell>();
+            foreach (GridCell cl in neighbours)
             {
                 // Reuses the shared nearestBubbles list; SetBallOnGrid clears it again before its
                 // own match search.
@@ -756,14 +756,14 @@ public class LevelController : MonoBehaviour
                 FindNearestBubbles(cl, bubbles[cl].ballType);
                 if (nearestBubbles.Count >= 2)
                 {
-                    x.Add(cl);
+                    matchingNeighbours.Add(cl);
                 }
             }
-            if (x.Count > 0)
+            if (matchingNeighbours.Count > 0)
             {
-                return bubbles[x[UnityEngine.Random.Range(0, x.Count)]].ballType;
+                return bubbles[matchingNeighbours[UnityEngine.Random.Range(0, matchingNeighbours.Count)]].ballType;
             }
-            return bubbles[a[UnityEngine.Random.Range(0, a.Count)]].ballType;
+            return bubbles[neighbours[UnityEngine.Random.Range(0, neighbours.Count)]].ballType;
         }
         return RandomBall();
     }
@@ -1229,8 +1229,8 @@ public class LevelController : MonoBehaviour
     /// </summary>
     private void UpdateGridScroll()
     {
-        int lineCount = GetLineCount();
-        int topLine = Mathf.Clamp(lineCount - lineInterval, 0, 1000);
+        int lowestLine = GetLowestLine();
+        int topLine = Mathf.Clamp(lowestLine - lineInterval, 0, 1000);
         if(topLine != currentTopLine)
         {
             StartCoroutine(SlideGrid(topLine));
@@ -1238,19 +1238,19 @@ public class LevelController : MonoBehaviour
     }
 
     /// <summary>
-    /// Index of the lowest occupied line, not a count; an empty grid gives 0.
+    /// Index of the lowest occupied line; an empty grid gives 0.
     /// </summary>
-    private int GetLineCount()
+    private int GetLowestLine()
     {
-        int topLine = 0;
+        int lowestLine = 0;
         foreach (KeyValuePair<GridCell, Bubble> kv in bubbles)
         {
-            if (kv.Key.line > topLine)
+            if (kv.Key.line > lowestLine)
             {
-                topLine = kv.Key.line;
+                lowestLine = kv.Key.line;
             }
         }
-        return topLine;
+        return lowestLine;
     }
 
     /// <summary>
@@ -1299,16 +1299,16 @@ public class LevelController : MonoBehaviour
             }
             playerBall = ball;
         }
-        var tmp = RandomBall();
-        GameObject b = Instantiate(ballPrefab, transform);
-        b.GetComponent<Bubble>().ballType = tmp;
-        b.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = playerBalls[(int)tmp - 1];
-        b.transform.position = nextPointPlayer.position;
-        foreach (CircleCollider2D col in b.GetComponents<CircleCollider2D>())
+        var nextBallType = RandomBall();
+        GameObject nextBall = Instantiate(ballPrefab, transform);
+        nextBall.GetComponent<Bubble>().ballType = nextBallType;
+        nextBall.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = playerBalls[(int)nextBallType - 1];
+        nextBall.transform.position = nextPointPlayer.position;
+        foreach (CircleCollider2D col in nextBall.GetComponents<CircleCollider2D>())
         {
             col.enabled = false;
         }
-        nextPlayerBall = b;
+        nextPlayerBall = nextBall;
         if (!win)
         {
             canPlay = true;
@@ -1339,25 +1339,25 @@ public class LevelController : MonoBehaviour
     /// </summary>
     private bool CheckBallType(BallType type)
     {
-        bool r = false;
-        bool c = true;
+        bool found = false;
+        bool noOrdinaryColour = true;
         foreach (KeyValuePair<GridCell, Bubble> bubble in bubbles)
         {
             if (type == bubble.Value.ballType)
             {
-                r = true;
+                found = true;
                 break;
             }
             if ((int)bubble.Value.ballType <= 7)
             {
-                c = false;
+                noOrdinaryColour = false;
             }
         }
-        if (c)
+        if (noOrdinaryColour)
         {
-            r = true;
+            found = true;
         }
-        return r;
+        return found;
     }
 
     /// <summary>
@@ -1379,7 +1379,7 @@ public class LevelController : MonoBehaviour
 
     public void UseIrradiate()
     {
-        List<GridCell> c = new List<GridCell>();
+        List<GridCell> irradiated = new List<GridCell>();
         // Removal from the dictionary waits until after the loop, since removing while enumerating
         // would throw.
         foreach (KeyValuePair<GridCell, Bubble> bubble in bubbles)
@@ -1388,10 +1388,10 @@ public class LevelController : MonoBehaviour
             {
                 levelInfo.BallsGrid[bubble.Key.line][bubble.Key.col] = 0;
                 bubble.Value.Destroy();
-                c.Add(bubble.Key);
+                irradiated.Add(bubble.Key);
             }
         }
-        foreach (GridCell cell in c)
+        foreach (GridCell cell in irradiated)
         {
             bubbles.Remove(cell);
         }
@@ -1405,15 +1405,15 @@ public class LevelController : MonoBehaviour
     {
         playerBall.GetComponent<Bubble>().Destroy();
         var ballType = universalBubble;
-        GameObject b = Instantiate(ballPrefab, transform);
-        b.GetComponent<Bubble>().ballType = ballType;
-        b.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = balls[(int)ballType - 1];
-        b.transform.position = startPointPlayer.position;
-        foreach (CircleCollider2D col in b.GetComponents<CircleCollider2D>())
+        GameObject ball = Instantiate(ballPrefab, transform);
+        ball.GetComponent<Bubble>().ballType = ballType;
+        ball.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().sprite = balls[(int)ballType - 1];
+        ball.transform.position = startPointPlayer.position;
+        foreach (CircleCollider2D col in ball.GetComponents<CircleCollider2D>())
         {
             col.enabled = false;
         }
-        playerBall = b;
+        playerBall = ball;
         playerBall.GetComponent<Bubble>().UpdateEffect();
     }
 }

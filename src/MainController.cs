@@ -148,8 +148,8 @@ public void UpdateNoAdsButton() {
 }
 
 public void UpdateCharity() {
-	foreach (var i in charityIcon) {
-		i.SetActive(Storage.Instance.Charity);
+	foreach (var icon in charityIcon) {
+		icon.SetActive(Storage.Instance.Charity);
 	}
 }
 
